@@ -229,14 +229,14 @@ namespace Sage200_SDK_Orders
                     // record adds no line and raises no error.
                     sales.AddNonTraceableStandardItemLine(sOPOrder, sopLedger, productCode, warehouseId, unitName, quantity, price, discountPercent, discountValue,
                         allowZeroStock);
-                }
 
-                // The comment column is optional. Without it, the comment stays empty and
-                // AddCommentLine does nothing.
-                if (headers.Exists(x => x == "CommentAsLineItem"))
-                {
-                    documentComment = reader.GetField<string>("CommentAsLineItem");
-                }           
+                    // The comment column is optional. Without it, the comment stays empty and
+                    // AddCommentLine does nothing.
+                    if (headers.Exists(x => x == "CommentAsLineItem"))
+                    {
+                        documentComment = reader.GetField<string>("CommentAsLineItem");
+                    }
+                }
 
                 sales.AddCommentLine(sOPOrder, sopLedger, documentComment);
  

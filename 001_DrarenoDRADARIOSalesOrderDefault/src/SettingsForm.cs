@@ -103,9 +103,9 @@ namespace Drareno.DRADARIO.SalesOrderDefaultCarriage
             {
                 // Edits in these controls go into the setting object and reach storage only when
                 // Save calls Update.
-                overrideCheckBox.DataBindings.Add("Checked", setting, "OverrideTransportCharge");
-                amountTextBox.DataBindings.Add("Value", setting, "Amount");
-                chargeCodeLookup.DataBindings.Add("ChargeCode", setting, "ChargeCode");
+                overrideCheckBox.DataBindings.Add("Checked", setting, "ApplyCarriageCharge");
+                amountTextBox.DataBindings.Add("Value", setting, "MinimumOrderTotal");
+                chargeCodeLookup.DataBindings.Add("ChargeCode", setting, "CarriageCharge");
             }
             catch (Exception ex)
             {

@@ -65,7 +65,7 @@ namespace Sage200_SDK_Orders
             // 
             // buttonQuotes
             // 
-            this.buttonQuotes.Location = new System.Drawing.Point(314, 41);
+            this.buttonQuotes.Location = new System.Drawing.Point(328, 107);
             this.buttonQuotes.Name = "buttonQuotes";
             this.buttonQuotes.Size = new System.Drawing.Size(171, 60);
             this.buttonQuotes.TabIndex = 3;
@@ -90,6 +90,8 @@ namespace Sage200_SDK_Orders
             this.ClientSize = new System.Drawing.Size(800, 450);
             this.Controls.Add(this.buttonOrders);
             this.Controls.Add(this.buttonListCompanies);
+            this.Controls.Add(this.buttonQuotes);
+            this.Controls.Add(this.buttonCredits);
             this.Controls.Add(this.display);
             this.Name = "ImportWindow";
             this.Text = "Telrenix Sage 200 UK Order importer";

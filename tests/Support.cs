@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using System.Xml.Linq;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -25,7 +26,27 @@ namespace Tests
             Sage200Host.Host.Connect();
         }
 
-        public string Data => File.ReadAllText(Path.Combine(Folder, "Companies", "StandInTrading.xml"));
+        public string DataFile => Path.Combine(Folder, "Companies", "StandInTrading.xml");
+
+        /// <summary>Changes the company data file and connects again.</summary>
+        public void Edit(Action<XDocument> change)
+        {
+            var document = XDocument.Load(DataFile);
+            change(document);
+            document.Save(DataFile);
+            Sage200Host.Host.Connect();
+        }
+
+        public IEnumerable<XElement> Rows(string table) => XDocument.Load(DataFile).Root.Elements(table);
+
+        /// <summary>Writes a CSV file, creating its folder.</summary>
+        public string WriteFile(string relativePath, params string[] lines)
+        {
+            var path = Path.Combine(Folder, relativePath);
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllLines(path, lines);
+            return path;
+        }
 
         public void Dispose()
         {

@@ -33,7 +33,14 @@ namespace Drareno.DRADARIO.SalesOrderDefaultCarriage
             // Only runs when the amendability licence is present; otherwise the form is left
             // unchanged.
             if (Sage.Data.Common.Entity.Instance.IsLicensed("SYSAMENDABILITY"))
-            {
+                AddLicensedCheckBox();
+        }
+
+        /// <summary>
+        /// The part of AddCheckBox that runs behind the licence check.
+        /// </summary>
+        void AddLicensedCheckBox()
+        {
                 AmendableControl control = _form.FindControlByName("groupBox2");
                 Sage.Common.Controls.CheckBox dbCheckBox = (Sage.Common.Controls.CheckBox)_form.FindControlByName("AdminAccessCheckBox").UnderlyingControl;
                 AmendableControl ctlPanel = _form.FindControlByName("checkboxFlowLayoutPanel");
@@ -65,7 +72,6 @@ namespace Drareno.DRADARIO.SalesOrderDefaultCarriage
                 ctlPanel.Height += 10;
 
                 _checkBox.DataBindings.Add("Checked", permission, "AdminAccess");
-             }
         }
     }
 }

@@ -36,13 +36,11 @@ namespace Sage200Host
             return order;
         }
 
-        public static string Describe(SOPOrderReturn order) => order.ToString();
-
         /// <summary>The order form as Sage names it, with the order at BoundObjects[1] and the add-on created on it.</summary>
         public static AmendableForm OrderForm(string formName, SOPOrder order)
         {
             var form = new Form { Name = formName, Text = formName, Size = new Size(600, 300) };
-            var lines = new TextBox { Name = "linesTextBox", Multiline = true, ReadOnly = true, Dock = DockStyle.Fill, Text = Describe(order) };
+            var lines = new TextBox { Name = "linesTextBox", Multiline = true, ReadOnly = true, Dock = DockStyle.Fill, Text = order.ToString() };
             var save = new Button { Name = "saveButton", Text = "Save", Dock = DockStyle.Bottom };
             form.Controls.Add(lines);
             form.Controls.Add(save);
@@ -51,7 +49,7 @@ namespace Sage200Host
             save.Click += (sender, e) =>
             {
                 Console.WriteLine(Save(amendable, order) ? "Saved." : "Not saved.");
-                Console.WriteLine(lines.Text = Describe(order));
+                Console.WriteLine(lines.Text = order.ToString());
             };
             return amendable;
         }
@@ -123,7 +121,7 @@ namespace Sage200Host
                 case "helper":
                     var order = CarriageChargeHelper.CheckAndApplyCarriageCharge(BuildOrder(args[1], args.Skip(2).ToArray()), out string message);
                     Console.WriteLine(message);
-                    Console.WriteLine(Describe(order));
+                    Console.WriteLine(order.ToString());
                     return 0;
                 default:
                     Console.WriteLine("Unknown command " + args[0]);

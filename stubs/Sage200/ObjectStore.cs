@@ -18,7 +18,6 @@ namespace Sage.Common.Data
         private readonly long? _value;
         public DbKey(long value) { _value = value; }
         public bool IsNull => !_value.HasValue;
-        public long Value => _value ?? 0;
         public static implicit operator DbKey(long value) => new DbKey(value);
         public static bool operator ==(DbKey a, DbKey b) => a._value == b._value;
         public static bool operator !=(DbKey a, DbKey b) => a._value != b._value;
@@ -28,7 +27,7 @@ namespace Sage.Common.Data
         public override string ToString() => _value?.ToString(CultureInfo.InvariantCulture) ?? string.Empty;
     }
 
-    public enum FilterOperator { Equal, Equals, NotEqual }
+    public enum FilterOperator { Equal, Equals }
 
     public enum LogicalOperator { And, Or }
 }
@@ -261,7 +260,6 @@ namespace Sage.ObjectStore
     public class Filter : FilterBase
     {
         private readonly string _name;
-        private readonly FilterOperator _operator;
         private readonly object _value;
 
         public Filter(string name, object value) : this(name, FilterOperator.Equal, value) { }
@@ -269,21 +267,19 @@ namespace Sage.ObjectStore
         public Filter(string name, FilterOperator filterOperator, object value)
         {
             _name = name;
-            _operator = filterOperator;
             _value = value;
         }
 
         internal override bool Matches(PersistentObject item)
         {
             string a = Field.Text(item.Resolve(_name)), b = Field.Text(_value);
-            bool equal = string.Equals(a, b, StringComparison.OrdinalIgnoreCase)
+            return string.Equals(a, b, StringComparison.OrdinalIgnoreCase)
                 || (decimal.TryParse(a, NumberStyles.Any, CultureInfo.InvariantCulture, out var x)
                     && decimal.TryParse(b, NumberStyles.Any, CultureInfo.InvariantCulture, out var y) && x == y);
-            return _operator == FilterOperator.NotEqual ? !equal : equal;
         }
     }
 
-    public class Filters : FilterBase, IEnumerable<FilterBase>
+    public class Filters : FilterBase
     {
         private readonly List<FilterBase> _filters = new List<FilterBase>();
         public LogicalOperator LogicalOperator { get; set; }
@@ -292,9 +288,6 @@ namespace Sage.ObjectStore
 
         internal override bool Matches(PersistentObject item) =>
             LogicalOperator == LogicalOperator.Or && _filters.Count > 0 ? _filters.Any(f => f.Matches(item)) : _filters.All(f => f.Matches(item));
-
-        public IEnumerator<FilterBase> GetEnumerator() => _filters.GetEnumerator();
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
     public class Join

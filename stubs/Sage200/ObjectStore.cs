@@ -85,14 +85,12 @@ namespace Sage.ObjectStore
     {
         public Field(string name) { Name = name; }
         public string Name { get; }
-        internal bool IsTransient;
         public object Value { get; set; }
         public object ValueRaw { get => Value; set => Value = value; }
         public bool IsNull => Value == null || (Value is string s && s.Length == 0) || (Value is DbKey k && k.IsNull);
 
         public bool GetBoolean() => !IsNull && (Value is bool b ? b : Value is string s ? s == "1" || s.Equals("true", StringComparison.OrdinalIgnoreCase) : Convert.ToBoolean(Value));
         public decimal GetDecimal() => IsNull ? 0M : Convert.ToDecimal(Value, CultureInfo.InvariantCulture);
-        public int GetInt32() => IsNull ? 0 : Convert.ToInt32(Value, CultureInfo.InvariantCulture);
         public string GetString() => IsNull ? string.Empty : Text(Value);
         public DateTime GetDateTime() => IsNull ? DateTime.MinValue : Value is DateTime d ? d : DateTime.Parse(Text(Value), CultureInfo.InvariantCulture);
         public DbKey GetDbKey() => IsNull ? new DbKey() : Value is DbKey k ? k : Value is PersistentObject p ? p.PrimaryKey.GetDbKey() : new DbKey(Convert.ToInt64(Value, CultureInfo.InvariantCulture));
@@ -104,8 +102,6 @@ namespace Sage.ObjectStore
             if (type == typeof(string)) result = GetString();
             else if (type == typeof(bool)) result = GetBoolean();
             else if (type == typeof(decimal)) result = GetDecimal();
-            else if (type == typeof(int)) result = GetInt32();
-            else if (type == typeof(short)) result = (short)GetInt32();
             else if (type == typeof(DateTime)) result = GetDateTime();
             else if (type == typeof(DbKey)) result = GetDbKey();
             else if (type.IsEnum) result = IsNull ? Activator.CreateInstance(type) : Value is string s ? Enum.Parse(type, s) : Enum.ToObject(type, Value);
@@ -168,7 +164,7 @@ namespace Sage.ObjectStore
                     var member = meta == null ? null : type.GetField(meta.FieldPropertyName ?? "_" + property.Name, BindingFlags.NonPublic | BindingFlags.Instance);
                     if (member == null || member.FieldType != typeof(Field))
                         continue;
-                    var field = new Field(meta.ColumnName ?? property.Name) { IsTransient = meta.IsTransient };
+                    var field = new Field(meta.ColumnName ?? property.Name);
                     member.SetValue(this, field);
                     if (meta.IsPrimaryKey)
                         _keyName = field.Name;

@@ -88,8 +88,7 @@ namespace Tests
             using (new StandInCompany())
             {
                 SaveSettings();
-                var order = Host.BuildOrder("ABE001", "AAA001:2");
-                new SOPAdditionalChargeLine { SOPOrderReturn = order, StoredCharge = Carriage(), ChargeValue = 5M }.Post();
+                var order = Host.BuildOrder("ABE001", "AAA001:2", "Carriage=5");
                 Assert.True(Save(Host.OrderForm("SOPOrderReturnMaintenanceForm", order), order, out var seen, "Yes"));
                 Assert.StartsWith("The carriage charge applied to an order must be a minimum of", seen.Single());
                 Assert.Equal(7.50M, ChargeLines(order).Single().LineTotalValue);
@@ -104,8 +103,7 @@ namespace Tests
                 SaveSettings();
                 foreach (var formName in new[] { "SOPOrderReturnMaintenanceForm", "SOPOrderProcessingWizardForm" })
                 {
-                    var order = Host.BuildOrder("ABE001", "AAA001:2");
-                    new SOPAdditionalChargeLine { SOPOrderReturn = order, StoredCharge = Carriage(), ChargeValue = 5M }.Post();
+                    var order = Host.BuildOrder("ABE001", "AAA001:2", "Carriage=5");
                     Assert.False(Save(Host.OrderForm(formName, order), order, out var seen, "No", "OK"));
                     Assert.StartsWith("Please consider getting the carriage charge minimum applied", seen[1]);
                     Assert.Equal(formName == "SOPOrderReturnMaintenanceForm" ? 0 : 1, ChargeLines(order).Length);

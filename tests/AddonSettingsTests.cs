@@ -93,6 +93,7 @@ namespace Tests
                 Ui.Type(form, "priceBandLookup", c => c.Text = "NOPE");
                 Assert.Equal(new[] { "This price band could not be found, have you created it through the Price Bands setup?" },
                     Ui.Answer(() => Ui.Click(form, "addButton"), "OK"));
+                Assert.Equal(new[] { "STANDARD" }, Listed());
                 Ui.Type(form, "priceBandLookup", c => c.Text = "");
                 Assert.Empty(Ui.Answer(() => Ui.Click(form, "addButton")));
                 form.Close();

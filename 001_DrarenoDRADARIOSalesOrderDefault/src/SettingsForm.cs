@@ -215,6 +215,7 @@ namespace Drareno.DRADARIO.SalesOrderDefaultCarriage
                 else
                 {
                     MessageBox.Show("This price band could not be found, have you created it through the Price Bands setup?", "This price band could not be found.");
+                    refreshPriceBands();
                 }
             }
         }

@@ -11,6 +11,7 @@ using Sage.Accounting.SalesLedger;
 using Sage.Accounting.SOP;
 using Sage.Accounting.Stock;
 using Sage.Common.Amendability;
+using Sage.ObjectStore;
 
 namespace Sage200Host
 {
@@ -27,12 +28,25 @@ namespace Sage200Host
                     application.ActiveCompany = application.Companies[i];
         }
 
-        /// <summary>An order for the customer with one line per ITEM:QUANTITY.</summary>
+        /// <summary>
+        /// An order for the customer with one line per ITEM:QUANTITY, and one charge line per CODE=VALUE
+        /// for the SOP additional charge with that code, as a user enters them on the order form.
+        /// </summary>
         public static SOPOrder BuildOrder(string customer, params string[] lines)
         {
             var order = new SOPOrder { Customer = CustomerFactory.Factory.Fetch(customer) };
-            foreach (var line in lines.Select(l => l.Split(':')))
-                new SOPStandardItemLine { SOPOrderReturn = order, Item = new StockItems()[line[0]], LineQuantity = decimal.Parse(line[1]) }.Post();
+            foreach (var line in lines)
+            {
+                var parts = line.Split(':', '=');
+                if (line.Contains("="))
+                {
+                    var charges = new SOPAdditionalCharges();
+                    charges.Query.Filters.Add(new Filter("Code", parts[0]));
+                    new SOPAdditionalChargeLine { SOPOrderReturn = order, StoredCharge = charges.First, ChargeValue = decimal.Parse(parts[1]) }.Post();
+                }
+                else
+                    new SOPStandardItemLine { SOPOrderReturn = order, Item = new StockItems()[parts[0]], LineQuantity = decimal.Parse(parts[1]) }.Post();
+            }
             return order;
         }
 
@@ -97,7 +111,7 @@ namespace Sage200Host
         {
             if (args.Length == 0)
             {
-                Console.WriteLine("Usage: Sage200Host settings | permissions | order FORMNAME CUSTOMER ITEM:QTY... | helper CUSTOMER ITEM:QTY...");
+                Console.WriteLine("Usage: Sage200Host settings | permissions | order FORMNAME CUSTOMER ITEM:QTY|CODE=VALUE... | helper CUSTOMER ITEM:QTY|CODE=VALUE...");
                 return 2;
             }
             Connect();

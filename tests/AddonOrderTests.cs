@@ -96,18 +96,24 @@ namespace Tests
         }
 
         [Fact]
-        public void ChargeLinesAreStrippedAfterASaveThatDidNotCompleteOnMaintenanceForms()
+        public void AddedCarriageLineIsStrippedAfterASaveThatDidNotCompleteOnMaintenanceForms()
         {
             using (new StandInCompany())
             {
                 SaveSettings();
                 foreach (var formName in new[] { "SOPOrderReturnMaintenanceForm", "SOPOrderProcessingWizardForm" })
                 {
-                    var order = Host.BuildOrder("ABE001", "AAA001:2", "Carriage=5");
-                    Assert.False(Save(Host.OrderForm(formName, order), order, out var seen, "No", "OK"));
-                    Assert.StartsWith("Please consider getting the carriage charge minimum applied", seen[1]);
+                    var order = Host.BuildOrder("ABE001", "AAA001:2");
+                    var form = Host.OrderForm(formName, order);
+                    form.BeginSave += (sender, e) => e.Cancel = true;
+                    Assert.False(Save(form, order, out _, "Yes"));
                     Assert.Equal(formName == "SOPOrderReturnMaintenanceForm" ? 0 : 1, ChargeLines(order).Length);
                 }
+
+                var entered = Host.BuildOrder("ABE001", "AAA001:2", "Carriage=5");
+                Assert.False(Save(Host.OrderForm("SOPOrderReturnMaintenanceForm", entered), entered, out var seen, "No", "OK"));
+                Assert.StartsWith("Please consider getting the carriage charge minimum applied", seen[1]);
+                Assert.Equal(5M, ChargeLines(entered).Single().LineTotalValue);
             }
         }
 
@@ -118,7 +124,7 @@ namespace Tests
             {
                 SaveSettings();
                 var order = Host.BuildOrder("ABE001", "AAA001:2");
-                var form = new AmendableForm(new Form { Name = "SOPOrderProcessingWizardForm" }, order.Customer, order);
+                var form = new AmendableForm(new Form { Name = "SOPOrderReturnMaintenanceForm" }, order.Customer, order);
                 form.BeginSave += (sender, e) => e.Cancel = true;
                 new AddonForSOPOrderForm(form);
                 Assert.False(Save(form, order, out var seen));

@@ -29,13 +29,19 @@ namespace Tests
         }
 
         [Fact]
-        public void DeliveryAddressIsTakenWhenAllItsColumnsArePresent()
+        public void DeliveryAddressAndCommentAreTakenWhenTheirColumnsArePresent()
         {
             using (var company = new StandInCompany())
             {
-                new SalesOrder().Create(Reader(Files.Header + ",AddressLine1,AddressLine2,AddressLine3,AddressLine4,City,County,PostCode,Sage200 Delivery Contact",
-                    Files.Widgets + ",1 High St,Unit 2,,,Leeds,Yorks,LS1 1AA,Ann"), false);
-                Assert.Equal("1 High St, Unit 2, LS1 1AA", company.Rows("SOPOrderReturn").Single().Attribute("DeliveryAddress").Value);
+                var header = Files.Header + ",AddressLine1,AddressLine2,AddressLine3,AddressLine4,City,County,PostCode,Sage200 Delivery Contact,CommentAsLineItem";
+                var row = Files.Widgets + ",1 High St,Unit 2,,,Leeds,Yorks,LS1 1AA,Ann,Fragile";
+                Assert.Contains("Comment: Fragile", new SalesOrder().Create(Reader(header, row), false));
+                new CreditNote().Create(Reader(header, row), false);
+                foreach (var document in company.Rows("SOPOrderReturn"))
+                {
+                    Assert.Equal("1 High St, Unit 2, Leeds, Yorks, LS1 1AA", document.Attribute("DeliveryAddress").Value);
+                    Assert.Equal("Ann", document.Attribute("DeliveryContact").Value);
+                }
             }
         }
 
@@ -77,6 +83,30 @@ namespace Tests
                 Assert.Equal(DateTime.Today.ToString("yyyy-MM-dd"), documents[0].Attribute("RequestedDeliveryDate").Value);
                 Assert.Equal("2026-12-01", documents[0].Attribute("DocumentDate").Value);
                 Assert.Equal("2026-03-07", documents[1].Attribute("DocumentDate").Value);
+            }
+        }
+
+        [Fact]
+        public void QuoteLinesTakeTheFilesWarehouseUnitPriceAndDiscounts()
+        {
+            using (var company = new StandInCompany())
+            {
+                var row = Files.Widgets.Replace("1008,EACH,2,5.00,0,0", "2001,BOX,2,4.00,0,0.50");
+                Assert.Contains("AAA001 Widget: 2 BOX x 4.00 less 0.50 = 7.00", new Quotation().Create(Reader(Files.Header, row)));
+                Assert.Equal("2001", company.Rows("SOPOrderReturnLine").Single().Attribute("WarehouseID").Value);
+                company.Edit(data => data.Root.Element("SOPUserPermission").SetAttributeValue("OverridePricesDiscounts", "false"));
+                Assert.Contains("2 BOX x 5.00 less 0.00 = 10.00", new Quotation().Create(Reader(Files.Header, row)));
+            }
+        }
+
+        [Fact]
+        public void ConnectRunSelectsTheFirstCompanyAndPassesFailuresOn()
+        {
+            using (var company = new StandInCompany())
+            {
+                Connect.Run();
+                Environment.SetEnvironmentVariable("SAGE200_STUB_DATA", company.Folder);
+                Assert.Throws<ArgumentOutOfRangeException>(() => Connect.Run());
             }
         }
 

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Microsoft.Extensions.DependencyInjection;
 using Sage200_SDK_Orders;
@@ -20,6 +21,9 @@ namespace Tests
     /// <summary>The importer's command line, started in a scratch folder as a user starts it.</summary>
     public class ImporterCommandLineTests
     {
+        [DllImport("libc")]
+        static extern int symlink(string target, string path);
+
         static Tuple<int, string> Run(StandInCompany company, string argument)
         {
             var start = new ProcessStartInfo("mono", "\"" + Path.Combine(StandInCompany.Bin, "Sage200_SDK_Orders.exe") + "\" " + argument)
@@ -44,6 +48,8 @@ namespace Tests
             using (var company = new StandInCompany())
             {
                 company.WriteFile("Exports/Order1.csv", Files.Header, Files.Widgets, Files.Gadget);
+                // An unrelated file that cannot be opened is left alone.
+                symlink(Path.Combine(company.Folder, "missing"), Path.Combine(company.Folder, "Exports/notes.txt"));
                 var run = Run(company, "/orders");
                 Assert.Equal(0, run.Item1);
                 var results = File.ReadAllText(Path.Combine(company.Folder, "Exports/SuccessfulOrderImports/Order1.csvResults.txt"));

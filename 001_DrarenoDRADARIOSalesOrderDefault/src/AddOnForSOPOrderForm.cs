@@ -20,6 +20,7 @@ namespace Drareno.DRADARIO.SalesOrderDefaultCarriage
         private readonly AmendableForm _form;
         private DRADARIOSetting _setting;
         private SOPOrderReturn _order;
+        private SOPAdditionalChargeLine _carriageLine;
         private decimal _min = 0;
 
         public AddonForSOPOrderForm(AmendableForm aForm)
@@ -50,15 +51,15 @@ namespace Drareno.DRADARIO.SalesOrderDefaultCarriage
         }
 
         /// <summary>
-        /// Runs after a save attempt. Only when the save did not complete are charge lines stripped
-        /// again, on the maintenance and quotation forms only, so a retried save starts without
-        /// them.
+        /// Runs after a save attempt. Only when the save did not complete is the carriage line that
+        /// this save added stripped again, on the maintenance and quotation forms only, so a
+        /// retried save starts without it.
         /// </summary>
         void RemoveCarriageCharge(bool fSaved)
         {
-            // _order is set only in AddCarriageCharge; this relies on BeginSave having run before
-            // EndSave.
-            if (_setting.ApplyCarriageCharge && !fSaved)
+            // _carriageLine is set only when AddCarriageToOrder added a line in this save's
+            // BeginSave, so _order is set whenever it is.
+            if (_setting.ApplyCarriageCharge && !fSaved && _carriageLine != null)
             {
                 if (_form.Name.Equals("SOPOrderReturnMaintenanceForm")
                     || _form.Name.Equals("SOPQuotationMaintenanceForm"))
@@ -68,8 +69,9 @@ namespace Drareno.DRADARIO.SalesOrderDefaultCarriage
                     List<SOPOrderReturnLine> toRemove = new List<SOPOrderReturnLine>();
                     foreach (SOPOrderReturnLine line in _order.Lines)
                     {
-                        // Every charge line is removed, not just the one this add-on added.
-                        if (line.LineType == Sage.Accounting.OrderProcessing.LineTypeEnum.EnumLineTypeCharge)
+                        // Only the line this add-on added is removed; charge lines the user
+                        // entered stay.
+                        if (line == _carriageLine)
                             toRemove.Add(line);
                     }
                     for (int i = 0; i < toRemove.Count; i++)
@@ -79,6 +81,7 @@ namespace Drareno.DRADARIO.SalesOrderDefaultCarriage
                     }
                 }
             }
+            _carriageLine = null;
         }
 
         /// <summary>
@@ -281,6 +284,7 @@ namespace Drareno.DRADARIO.SalesOrderDefaultCarriage
                             order.Lines.Add(carriageLine);
                             carriageLine.StoredCharge = _setting.CarriageCharge;
                             ((Sage.Accounting.SOP.SOPOrderReturnLine)(carriageLine)).Post();
+                            _carriageLine = carriageLine;
                         }
                     }
                     else

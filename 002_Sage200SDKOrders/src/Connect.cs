@@ -14,7 +14,7 @@ namespace Sage200_SDK_Orders
             // Declare account object
             Sage.Accounting.Application saAccount = null;
 
-            // Any exception is swallowed here, so Run never throws to its caller.
+            // Any exception is passed on to the caller once the finally block has disconnected.
             try
             {
                 var logonflags = new LogonFlags();
@@ -25,6 +25,8 @@ namespace Sage200_SDK_Orders
 
                 SAAClientAPI.Logon(logonflags);
 
+                saAccount = new Sage.Accounting.Application();
+                saAccount.Connect();
                 saAccount.ActiveCompany = saAccount.Companies[0];
 
                 StringBuilder sb = new StringBuilder();
@@ -33,6 +35,7 @@ namespace Sage200_SDK_Orders
             }
             catch (System.Exception)
             {
+                throw;
             }
             finally
             {

@@ -472,14 +472,16 @@ namespace Sage200_SDK_Orders
             string addressLine3, string addressLine4, string city, string county, string postcode, string contact)
         {
             // Setting UseInvoiceAddress to false makes the return use the delivery address fields
-            // below instead of the invoice address. City, county and contact are passed in but not
-            // stored.
+            // below instead of the invoice address.
             sopCredit.UseInvoiceAddress = false;
             sopCredit.SOPDocDelAddress.AddressLine1 = addressLine1;
             sopCredit.SOPDocDelAddress.AddressLine2 = addressLine2;
             sopCredit.SOPDocDelAddress.AddressLine3 = addressLine3;
             sopCredit.SOPDocDelAddress.AddressLine4 = addressLine4;
+            sopCredit.SOPDocDelAddress.City = city;
+            sopCredit.SOPDocDelAddress.County = county;
             sopCredit.SOPDocDelAddress.PostCode = postcode;
+            sopCredit.SOPDocDelAddress.Contact = contact;
 
         }
 

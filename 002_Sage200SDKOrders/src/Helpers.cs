@@ -254,14 +254,15 @@ namespace Sage200_SDK_Orders
 
                 foreach (string file in inputFiles)
                 {
-                    // A reader is opened for every file in the folder, not only for matching ones,
-                    // so each branch below has to close it.
-                    StreamReader sr = new StreamReader(file);
+                    // A reader is opened only for a matching file, inside the try, so a file that
+                    // cannot be opened fails on its own and other files in the folder are left alone.
+                    StreamReader sr = null;
                     var filename = Path.GetFileName(file);
                     try
                     {
                         if (glob.IsMatch(filename))
                         {
+                            sr = new StreamReader(file);
                             WriteToLog(string.Format("Processing {0}: {1}", filetype, filename), display);
                             string response = string.Empty;
 
@@ -295,14 +296,10 @@ namespace Sage200_SDK_Orders
 
                             WriteToLog("Order successfully imported: " + response, display);
                         }
-                        else
-                        {
-                            sr.Close();
-                        }
 
                     } catch (Exception e)
                     {
-                        sr.Close();
+                        sr?.Close();
                         WriteToLog(filename + " failed to import: \n "+ e.ToString(), display);
                         File.WriteAllText(failLocation + filename + "Error.txt", e.ToString());
                         if (File.Exists(failLocation + filename))
@@ -315,18 +312,20 @@ namespace Sage200_SDK_Orders
                 }
 
                 WriteToLog(string.Format("{0} Imports completed.", filetype), display);
-               
-                //Close Connected Company
-                if (_application != null)
-                {
-                    _application.Disconnect();
-                }
 
             } catch(Exception e)
             {
                 WriteToLog(string.Format("An unexpected exception occured: {0}",e), display);
                 throw e;
-            }          
+            }
+            finally
+            {
+                //Close Connected Company
+                if (_application != null)
+                {
+                    _application.Disconnect();
+                }
+            }
         }
 
        

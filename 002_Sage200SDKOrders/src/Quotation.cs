@@ -127,9 +127,9 @@ namespace Sage200_SDK_Orders
                     var price = csvQuoteleLines.GetField<decimal>("Unit price");
                     var discountPercent = csvQuoteleLines.GetField<decimal>("DiscountPercent");
                     var discountValue = csvQuoteleLines.GetField<decimal>("DiscountValue");
-                    // WarehouseID, Unit name, price and the discounts are parsed, and a bad value
-                    // throws, but none of them is set on the line. Only the item and the quantity
-                    // are used.
+                    // A bad value in any of these columns throws. The warehouse and unit are set on
+                    // the line where the item has them, and the price and discounts only with the
+                    // OverridePricesDiscounts permission, as on orders.
                     StockItem stockItem = (new StockItems())[productCode];
                    
                     // The quote's warehouse is taken from the first line's item only. It has to be
@@ -162,7 +162,31 @@ namespace Sage200_SDK_Orders
                     
 
                     quoteLine.Item = stockItem;
+                    WarehouseStockItemViews holdings = new WarehouseStockItemViews();
+                    holdings.Query.Filters.Add(new Filter("Item", stockItem.Item));
+                    holdings.Query.Filters.Add(new Filter("[Warehouse].[WarehouseID]", warehouseId));
+                    holdings.Find();
+                    if (holdings.First != null)
+                    {
+                        quoteLine.WarehouseItem = holdings.First.WarehouseItem;
+                    }
+                    StockItemUnitViews units = new StockItemUnitViews();
+                    units.Query.Filters.Add(new Filter("ItemID", stockItem.Item));
+                    units.Query.Filters.Add(new Filter("UnitOfMeasureTypeID", UnitTypeEnum.SellingPricing));
+                    units.Query.Filters.Add(new Filter("Name", unitName));
+                    units.Find();
+                    if (units.First != null)
+                    {
+                        quoteLine.SellingUnit = units.First.StockItemUnit;
+                        quoteLine.PricingUnit = units.First.StockItemUnit;
+                    }
                     quoteLine.LineQuantity = quantity;
+                    if (sOPQuote.SOPUserPermission.OverridePricesDiscounts == true)
+                    {
+                        quoteLine.UnitSellingPrice = price;
+                        quoteLine.UnitDiscountPercent = discountPercent;
+                        quoteLine.UnitDiscountValue = discountValue;
+                    }
 
                     quoteLine.Post(postProjectRevenueDoc: true);
 

@@ -325,7 +325,7 @@ namespace Sage200_SDK_Orders
                 // Set only after a customer was found and the dates were accepted.
                 sopOrder.CustomerDocumentNo = customerDocumentNo;
             }
-            else { throw new ArgumentNullException("Could not find customer with the CustomerCode " + customerCode, "customer"); }
+            else { throw new ArgumentNullException("customer", "Could not find customer with the CustomerCode " + customerCode); }
             }
             catch (Exception e) { throw e; }
         }
@@ -342,7 +342,7 @@ namespace Sage200_SDK_Orders
 
             try
             { stockItem = stockItems[productCode]; }
-            catch(System.ArgumentOutOfRangeException e) { throw new System.ArgumentOutOfRangeException(e.Message + ": " + productCode, "Item"); }
+            catch(System.ArgumentOutOfRangeException e) { throw new System.ArgumentOutOfRangeException("Item", e.Message + ": " + productCode); }
 
             StockItemTypeEnum stockType = stockItem.ItemType;
             if (stockItem != null)
@@ -584,7 +584,10 @@ namespace Sage200_SDK_Orders
                 sopOrder.SOPDocDelAddress.AddressLine2 = addressLine2;
                 sopOrder.SOPDocDelAddress.AddressLine3 = addressLine3;
                 sopOrder.SOPDocDelAddress.AddressLine4 = addressLine4;
+                sopOrder.SOPDocDelAddress.City = city;
+                sopOrder.SOPDocDelAddress.County = county;
                 sopOrder.SOPDocDelAddress.PostCode = postcode;
+                sopOrder.SOPDocDelAddress.Contact = contact;
             }
         }
 
@@ -749,9 +752,9 @@ namespace Sage200_SDK_Orders
             }
             projects.Find();
             PCProjectStatusView view = projects.First;
-            // The first match is used. Ex40286Exception is thrown when that project cannot be
-            // fetched.
-            PCProject project = PCProjectFactory.Factory.Fetch(view.PCProjectItemID);
+            // The first match is used. Ex40286Exception is thrown when no project matches or that
+            // project cannot be fetched.
+            PCProject project = view == null ? null : PCProjectFactory.Factory.Fetch(view.PCProjectItemID);
             if (project == null)
             {
                 throw new Ex40286Exception();

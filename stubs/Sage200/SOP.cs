@@ -123,7 +123,10 @@ namespace Sage.Accounting.SOP
         public string AddressLine2 { get; set; }
         public string AddressLine3 { get; set; }
         public string AddressLine4 { get; set; }
+        public string City { get; set; }
+        public string County { get; set; }
         public string PostCode { get; set; }
+        public string Contact { get; set; }
     }
 
     public class SOPInvoiceCreditLines : List<object>
@@ -236,8 +239,12 @@ namespace Sage.Accounting.SOP
                 DocumentNo = (CompanyData.Current.Rows(TableName).Count() + 1).ToString("D7", CultureInfo.InvariantCulture);
             Fields["DocumentType"].Value = DocumentTypeName;
             if (!UseInvoiceAddress)
+            {
                 Fields["DeliveryAddress"].Value = string.Join(", ", new[] { SOPDocDelAddress.AddressLine1, SOPDocDelAddress.AddressLine2,
-                    SOPDocDelAddress.AddressLine3, SOPDocDelAddress.AddressLine4, SOPDocDelAddress.PostCode }.Where(s => !string.IsNullOrEmpty(s)));
+                    SOPDocDelAddress.AddressLine3, SOPDocDelAddress.AddressLine4, SOPDocDelAddress.City, SOPDocDelAddress.County,
+                    SOPDocDelAddress.PostCode }.Where(s => !string.IsNullOrEmpty(s)));
+                Fields["DeliveryContact"].Value = SOPDocDelAddress.Contact;
+            }
             CalculateValues();
             Update();
             Lines.Update();

@@ -170,15 +170,12 @@ namespace Sage200_SDK_Orders
                     {
                         quoteLine.WarehouseItem = holdings.First.WarehouseItem;
                     }
-                    StockItemUnitViews units = new StockItemUnitViews();
-                    units.Query.Filters.Add(new Filter("ItemID", stockItem.Item));
-                    units.Query.Filters.Add(new Filter("UnitOfMeasureTypeID", UnitTypeEnum.SellingPricing));
-                    units.Query.Filters.Add(new Filter("Name", unitName));
-                    units.Find();
-                    if (units.First != null)
+                    // The unit is matched by name as on orders.
+                    StockItemUnit unit = new SalesOrder().GetStockItemUnit(stockItem, unitName);
+                    if (unit != null)
                     {
-                        quoteLine.SellingUnit = units.First.StockItemUnit;
-                        quoteLine.PricingUnit = units.First.StockItemUnit;
+                        quoteLine.SellingUnit = unit;
+                        quoteLine.PricingUnit = unit;
                     }
                     quoteLine.LineQuantity = quantity;
                     if (sOPQuote.SOPUserPermission.OverridePricesDiscounts == true)

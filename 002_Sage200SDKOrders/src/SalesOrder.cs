@@ -443,7 +443,7 @@ namespace Sage200_SDK_Orders
         /// <summary>
         /// Returns null when no selling/pricing unit of the item has exactly this name.
         /// </summary>
-        private StockItemUnit GetStockItemUnit(StockItem stockItem, string stockItemUnitName)
+        internal StockItemUnit GetStockItemUnit(StockItem stockItem, string stockItemUnitName)
         {
             StockItemUnit StockItemUnit = null;
 
